@@ -1,0 +1,58 @@
+using System;
+using System.Text;
+using System.Text.RegularExpressions;
+
+namespace iSMP3Configurator.Model
+{
+    public static class iSHelper
+    {
+        /// <summary>
+        /// should remove in-line, inter-line & block comments from a code 
+        /// </summary>
+        /// <param name="code"></param>
+        /// <returns></returns>
+        public static string StripComments(string code)
+        {
+            string blockComments = @"(@(?:""[^""]*"")+|""(?:[^""\n\\]+|\\.)*""|'(?:[^'\n\\]+|\\.)*')|//.*|/\*(?s:.*?)\*/";
+            return Regex.Replace(code, blockComments, "$1");
+        }
+
+
+
+        /// <summary>
+        /// Converts paths to relative, wherever possible
+        /// </summary>
+        /// <param name="absolutePath"></param>
+        /// <param name="relativeTo"></param>
+        /// <returns></returns>
+        public static string RelativePath(string absolutePath, string relativeTo)
+        {
+            string[] absoluteDirectories = absolutePath.Split('\\');
+            string[] relativeDirectories = relativeTo.Split('\\');
+            //Get the shortest of the two paths
+            int len = absoluteDirectories.Length < relativeDirectories.Length ? absoluteDirectories.Length : relativeDirectories.Length;
+            //Use to determine where in the loop we exited
+            int lastCommonRoot = -1; 
+            int index;
+            //Find common root
+            for (index = 0; index < len; index++)
+                if (absoluteDirectories[index] == relativeDirectories[index])
+                    lastCommonRoot = index;
+                else
+                    break;
+            //If we didn't find a common prefix then throw
+            if (lastCommonRoot == -1) throw new ArgumentException("Paths do not have a common base");
+            //Build up the relative path
+            StringBuilder relativePath = new StringBuilder();
+            //Add on the ..
+            for (index = lastCommonRoot + 1; index < absoluteDirectories.Length; index++)
+                if (absoluteDirectories[index].Length > 0) relativePath.Append("..\\");
+            //Add on the folders
+            for (index = lastCommonRoot + 1; index < relativeDirectories.Length - 1; index++)
+                relativePath.Append(relativeDirectories[index] + "\\");
+            relativePath.Append(relativeDirectories[relativeDirectories.Length - 1]);
+
+            return relativePath.ToString();
+        }
+    }
+}
