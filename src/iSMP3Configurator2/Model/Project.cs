@@ -1,10 +1,8 @@
-using CommonLibraries;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Xml;
-using iSMP3.System_Services.Live_Services;
 using System.Collections.ObjectModel;
 
 namespace iSMP3Configurator.Model

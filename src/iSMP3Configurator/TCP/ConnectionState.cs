@@ -1,0 +1,8 @@
+namespace iSMP3Configurator.TCP
+{
+    public enum ConnectionState
+    {
+        Closed,
+        Connected
+    }
+}

@@ -1,0 +1,7 @@
+namespace iSMP3Configurator.Helper.Transfer
+{
+  public enum FileServiceDirectoryID
+  {
+    Data
+  }
+}
