@@ -387,7 +387,7 @@ namespace iSMP3Configurator.Model
             item.InnerText = AutoStartStream.ToString().ToLower();
 
             el.AppendChild(item = ProjectXML.CreateElement("StreamFromUrl"));
-            item.InnerText = StreamFromUrl.ToString().ToLower();
+            item.InnerText = StreamFromUrl;
 
             el.AppendChild(item = ProjectXML.CreateElement("SetRandom"));
             item.InnerText = RandomFlag.ToString().ToLower();
@@ -519,6 +519,11 @@ namespace iSMP3Configurator.Model
                 this.DayTimeEvents.Clear();
                 this.Playlists.Clear();
                 // General Settings */
+                XmlElement info = ProjectXML.DocumentElement["Project"];
+                ConfigAuthor = (info["Author"] != null ? info["Author"].InnerText : "");
+                ConfigDescription = (info["Description"] != null ? info["Description"].InnerText : "");
+                ConfigVersion = (info["Version"] != null ? info["Version"].InnerText : "");
+                ConfigCompany = (info["Company"] != null ? info["Company"].InnerText : "");
 
                 XmlElement el = ExtensionMethods.GetXmlBranch(ProjectXML.DocumentElement["Project"], "Settings", false); // check for empty branch
                 XmlElement item;
