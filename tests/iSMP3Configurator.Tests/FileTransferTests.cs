@@ -1,0 +1,107 @@
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using GalaSoft.MvvmLight.Messaging;
+using iSMP3Configurator.Model;
+using iSMP3Configurator.Model.FileTransfer;
+using iSMP3Configurator.ViewModel;
+using Xunit;
+
+namespace iSMP3Configurator.Tests
+{
+    [Collection("Messenger")]
+    public class FileTransferTests
+    {
+        private static FileSystemEntry Entry(string path)
+        {
+            return new FileSystemEntry { Name = Path.GetFileName(path), FullName = path };
+        }
+
+        [Fact]
+        public void CopyFiles_CopiesEachFileAndReportsIt()
+        {
+            string source = TempFolder.Create();
+            string dest = TempFolder.Create();
+            File.WriteAllBytes(Path.Combine(source, "a.mp3"), new byte[] { 1, 2, 3 });
+            File.WriteAllBytes(Path.Combine(source, "b.mp3"), new byte[3000]);
+            var manager = new FileManager { RootDir = dest };
+            var started = new List<string>();
+            var progress = new List<string>();
+            var completed = new CountdownEvent(2);
+            manager.OnCopyStarted += (s, e) => started.Add(e.State.Name);
+            manager.OnProgressChanged += (object s, Helper.FileHandlerEventArgs e, ref bool cancel) => progress.Add(e.State.Name);
+            manager.OnCopyComplete += (s, e) => completed.Signal();
+
+            manager.CopyFiles(new List<FileSystemEntry> { Entry(Path.Combine(source, "a.mp3")), Entry(Path.Combine(source, "b.mp3")) });
+
+            Assert.True(completed.Wait(10000));
+            Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(Path.Combine(dest, "a.mp3")));
+            Assert.Equal(3000, new FileInfo(Path.Combine(dest, "b.mp3")).Length);
+            Assert.Equal(new[] { "a.mp3", "b.mp3" }, started);
+            Assert.Equal(new[] { "a.mp3", "b.mp3" }, progress);
+        }
+
+        [Fact]
+        public void CopyFiles_MissingSource_ReportsFailure()
+        {
+            var manager = new FileManager { RootDir = TempFolder.Create() };
+            string message = null;
+            var failed = new ManualResetEventSlim();
+            manager.OnCopyFailed += (s, e) => { message = e.ErrorMessage; failed.Set(); };
+
+            manager.CopyFiles(new List<FileSystemEntry> { Entry(Path.Combine(TempFolder.Create(), "gone.mp3")) });
+
+            Assert.True(failed.Wait(10000));
+            Assert.Contains("gone.mp3", message);
+        }
+
+        [Fact]
+        public void FileSystemEntrys_ListsParentThenFoldersThenFiles()
+        {
+            string dir = TempFolder.Create();
+            Directory.CreateDirectory(Path.Combine(dir, "sub"));
+            File.WriteAllBytes(Path.Combine(dir, "song.mp3"), new byte[42]);
+
+            var entries = new FileManager { RootDir = dir }.FileSystemEntrys;
+
+            Assert.Equal(new[] { "..", "sub", "song.mp3" }, entries.Select(e => e.Name));
+            Assert.Equal(FileSystemEntry.FileSystemEntryType.Dir, entries[1].Typ);
+            Assert.Equal(42, entries[2].Length);
+        }
+
+        [Fact]
+        public void DeleteFile_RemovesTheFile()
+        {
+            string file = Path.Combine(TempFolder.Create(), "old.mp3");
+            File.WriteAllText(file, "x");
+            var manager = new FileManager();
+            object deleted = null;
+            manager.OnDeleteComplete += (s, e) => deleted = s;
+
+            manager.DeleteFile(Entry(file));
+
+            Assert.False(File.Exists(file));
+            Assert.Equal(file, deleted);
+        }
+
+        [Fact]
+        public void PlaylistUpdate_ReachesTheProjectAndIsPublished()
+        {
+            string dir;
+            MainViewModel main = TempFolder.NewProject(out dir);
+            var list = new Playlist("Playlist_1.m3u");
+            list.AudioTracks.Add(new AudioFile { Name = "song.mp3", FullName = Path.Combine(dir, "Audio", "song.mp3") });
+            var playlists = new ObservableCollection<Playlist> { list };
+
+            Messenger.Default.Send<ObservableCollection<Playlist>, MainViewModel>(playlists);
+            main.Config.Publish();
+
+            Assert.Same(playlists, main.Config.Projectcfg.Playlists);
+            string[] lines = File.ReadAllLines(Path.Combine(dir, "Playlists", "Playlist_1.m3u"));
+            Assert.Contains(lines, l => l.EndsWith("song.mp3"));
+            main.Cleanup();
+        }
+    }
+}
