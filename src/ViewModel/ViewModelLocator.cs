@@ -14,6 +14,7 @@ namespace iSMP3Configurator.ViewModel
         public NewProjectViewModel NewProject { get; private set; }
         public FileTransferViewModel FileTransfer { get; private set; }
         public TCPCommandsViewModel TCPCommands { get; private set; }
+        public AddPlayerViewModel AddPlayer { get; private set; }
 
         public ViewModelLocator()
         {
@@ -21,6 +22,7 @@ namespace iSMP3Configurator.ViewModel
             NewProject = new NewProjectViewModel();
             FileTransfer = new FileTransferViewModel();
             TCPCommands = new TCPCommandsViewModel();
+            AddPlayer = new AddPlayerViewModel();
         }
 
         /// <summary>
@@ -32,6 +34,7 @@ namespace iSMP3Configurator.ViewModel
             NewProject.Cleanup();
             FileTransfer.Cleanup();
             TCPCommands.Cleanup();
+            AddPlayer.Cleanup();
         }
     }
 }
