@@ -24,18 +24,11 @@ namespace iSMP3Configurator.Model
     /// <summary>
     /// Compares in the reverse order of the given comparison
     /// </summary>
-    public class ReverseComparer<T> : IComparer<T>
+    public class ReverseComparer<T> : Comparer<T>
     {
-        private readonly Comparison<T> comparison;
-
         public ReverseComparer(Comparison<T> comparison)
+            : base((x, y) => comparison(y, x))
         {
-            this.comparison = comparison;
-        }
-
-        public int Compare(T x, T y)
-        {
-            return comparison(y, x);
         }
     }
 }

@@ -6,41 +6,7 @@ using System.Windows.Input;
 namespace GalaSoft.MvvmLight.Command
 {
     /// <summary>
-    /// A command that runs an action; WPF asks it again whenever the CommandManager suggests so.
-    /// </summary>
-    public class RelayCommand : ICommand
-    {
-        private readonly Action execute;
-        private readonly Func<bool> canExecute;
-
-        public RelayCommand(Action execute, Func<bool> canExecute = null)
-        {
-            if (execute == null)
-                throw new ArgumentNullException("execute");
-            this.execute = execute;
-            this.canExecute = canExecute;
-        }
-
-        public event EventHandler CanExecuteChanged
-        {
-            add { CommandManager.RequerySuggested += value; }
-            remove { CommandManager.RequerySuggested -= value; }
-        }
-
-        public bool CanExecute(object parameter)
-        {
-            return this.canExecute == null || this.canExecute();
-        }
-
-        public void Execute(object parameter)
-        {
-            if (CanExecute(parameter))
-                this.execute();
-        }
-    }
-
-    /// <summary>
-    /// A command that runs an action with the command parameter.
+    /// A command that runs an action with the command parameter; WPF asks it again whenever the CommandManager suggests so.
     /// </summary>
     public class RelayCommand<T> : ICommand
     {
@@ -75,6 +41,17 @@ namespace GalaSoft.MvvmLight.Command
         private static T Cast(object parameter)
         {
             return parameter == null ? default(T) : (T)parameter;
+        }
+    }
+
+    /// <summary>
+    /// A command that runs an action without parameter.
+    /// </summary>
+    public class RelayCommand : RelayCommand<object>
+    {
+        public RelayCommand(Action execute, Func<bool> canExecute = null)
+            : base(parameter => execute(), canExecute == null ? null : (Func<object, bool>)(parameter => canExecute()))
+        {
         }
     }
 }
