@@ -1,7 +1,7 @@
 namespace iSMP3Configurator.ViewModel
 {
     /// <summary>
-    /// This class contains static references to all the view models in the
+    /// This class contains references to all the view models in the
     /// application and provides an entry point for the bindings.
     /// <para>
     /// All view models are created with the locator at start, so that they are
