@@ -103,5 +103,17 @@ namespace iSMP3Configurator.Tests
             Assert.Contains(lines, l => l.EndsWith("song.mp3"));
             main.Cleanup();
         }
+
+        [Fact]
+        public void PlaylistUpdate_BeforeAnyProject_IsSkipped()
+        {
+            var main = new MainViewModel();
+
+            Messenger.Default.Send<ObservableCollection<Playlist>, MainViewModel>(
+                new ObservableCollection<Playlist> { new Playlist("Playlist_1.m3u") });
+
+            Assert.Null(main.Config.Projectcfg);
+            main.Cleanup();
+        }
     }
 }

@@ -273,7 +273,7 @@ namespace iSMP3Configurator.ViewModel
             {
               var x = pl as ObservableCollection<Playlist>;
               if (x != null)
-                if (Config.Projectcfg.Playlists != null)
+                if (Config.Projectcfg != null && Config.Projectcfg.Playlists != null)
                 {
                   Config.Projectcfg.Playlists = x;
                   RaisePropertyChanged(ConfigPropertyName);
