@@ -50,7 +50,8 @@ namespace iSMP3Configurator.Model
             //Add on the folders
             for (index = lastCommonRoot + 1; index < relativeDirectories.Length - 1; index++)
                 relativePath.Append(relativeDirectories[index] + "\\");
-            relativePath.Append(relativeDirectories[relativeDirectories.Length - 1]);
+            if (lastCommonRoot < relativeDirectories.Length - 1)
+                relativePath.Append(relativeDirectories[relativeDirectories.Length - 1]);
 
             return relativePath.ToString();
         }

@@ -53,8 +53,16 @@ namespace iSMP3Configurator.Model
                 }
                 else
                 {
-                    var myhost = Dns.GetHostEntry(r);
-                    iphostaddress = myhost.AddressList[0].ToString();
+                    try
+                    {
+                        var myhost = Dns.GetHostEntry(r);
+                        iphostaddress = myhost.AddressList[0].ToString();
+                    }
+                    catch (System.Net.Sockets.SocketException)
+                    {
+                        // not resolvable here: keep the stream's path and host without an ip address
+                        iphostaddress = string.Empty;
+                    }
                 }
                 s1 = "radio IP=" + iphostaddress + " URL=" + s + " HOST=" + r;
             }
@@ -182,7 +190,7 @@ namespace iSMP3Configurator.Model
                 //files with directories may exist on the disk, omitt them
                 if (makro.IsMkroFile()) // only *.mkr-Files)
                 {
-                    string internalname = makro.Replace(".mkr", "");
+                    string internalname = Path.GetFileNameWithoutExtension(makro);
                     using (StreamReader sr = new StreamReader(makro))
                     {
                         ObservableCollection<UniqueListItemObject> ucl = new ObservableCollection<UniqueListItemObject>(); // unique command list
@@ -197,7 +205,7 @@ namespace iSMP3Configurator.Model
 
         public void Save(string filepath)
         {
-            string file = Path.Combine(filepath, InternalName+".mkr");
+            string file = Path.Combine(filepath, MakroDir, InternalName+".mkr");
             if (File.Exists(file))
                 File.Delete(file);
             using (var sw = File.CreateText(file))

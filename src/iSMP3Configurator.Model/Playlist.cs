@@ -51,10 +51,11 @@ namespace iSMP3Configurator.Model
                 FileInfo fi = new FileInfo(fullname);
                 if (fi.Extension.Length < 4)
                 {
-                    fi = new FileInfo(fullname + DEFAULTEXT);
+                    fullname += DEFAULTEXT;
+                    fi = new FileInfo(fullname);
                 }
                 this.Name = fi.Name.Remove(fi.Name.Length - fi.Extension.Length, fi.Extension.Length);
-                PlaylistExist = true;            
+                PlaylistExist = fi.Exists;            
             }
             catch
             {

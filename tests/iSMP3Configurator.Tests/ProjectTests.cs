@@ -105,6 +105,90 @@ namespace iSMP3Configurator.Tests
         }
 
         [Fact]
+        public void Publish_ThenOpenPlain_GivesTheSettingsBack()
+        {
+            string dir;
+            MainViewModel main = TempFolder.NewProject(out dir);
+            Project p = main.Config.Projectcfg;
+            p.AutoStart = true;
+            p.DateTimeEvents[0].EvtDate = new DateTime(2027, 3, 4, 5, 6, 7);
+            p.DayTimeEvents[0].EvtDay = DateTime.Now.AddDays(1).DayOfWeek;
+            main.Config.Syscfg.FTPInfo.AutoStart = false;
+            main.Config.Syscfg.TelnetInfo.Port = 40000;
+            main.Config.Publish();
+
+            var q = new Project();
+            var sys = new SystemSettings();
+            Assert.True(q.OpenPlain(Path.Combine(dir, "Project.cfg")));
+            Assert.True(sys.OpenPlain(Path.Combine(dir, "System.cfg")));
+
+            Assert.True(q.AutoStart);
+            Assert.Equal(new DateTime(2027, 3, 4, 5, 6, 7), Assert.Single(q.DateTimeEvents).EvtDate);
+            Assert.Equal(p.DayTimeEvents.Select(e => e.ToString()), q.DayTimeEvents.Select(e => e.ToString()));
+            Assert.Equal("default", q.CurrentPlaylist.Name);
+            Assert.False(sys.FTPInfo.AutoStart);
+            Assert.Equal(40000, sys.TelnetInfo.Port);
+            Assert.False(q.OpenPlain(Path.Combine(dir, "missing.cfg")));
+            Assert.False(sys.OpenPlain(Path.Combine(dir, "missing.cfg")));
+            main.Cleanup();
+        }
+
+        [Fact]
+        public void Open_BadValues_GivesNoProject()
+        {
+            string file = Path.Combine(TempFolder.Create(), "bad.xml");
+            File.WriteAllText(file, "<iSMP3><SystemSettings><Telnet><Port>x</Port></Telnet></SystemSettings><Project><Settings><SetLoop>maybe</SetLoop></Settings></Project></iSMP3>");
+
+            var config = new ConfigFiles();
+            config.Load(file);
+
+            Assert.False(config.ProjectExist);
+            Assert.False(config.SystemExist);
+        }
+
+        [Fact]
+        public void Save_ToMissingFolder_ReportsFailure()
+        {
+            string dir;
+            MainViewModel main = TempFolder.NewProject(out dir);
+
+            Assert.False(main.Config.Save(Path.Combine(dir, "missing", "Project.xml")));
+            Assert.True(main.Config.Save(Path.Combine(dir, "Project.xml")));
+            main.Cleanup();
+        }
+
+        [Fact]
+        public void Makros_SavedUnderABasePath_LoadAndListFromIt()
+        {
+            string dir;
+            MainViewModel main = TempFolder.NewProject(out dir);
+            main.Config.Publish();
+            var saved = new Makro("KEY6", new System.Collections.ObjectModel.ObservableCollection<UniqueListItemObject>
+                { new UniqueListItemObject("SetVolume/40"), new UniqueListItemObject("connect/\"http://no-such-host.invalid/live.mp3\"") });
+            saved.Save(dir);
+
+            var loaded = new Makro("KEY6");
+            loaded.Load(dir);
+            var all = Makro.GetAllMakros(dir).ToList();
+
+            Assert.Equal(new[] { "SetVolume/40", "connect http://no-such-host.invalid/live.mp3" }, loaded.Commands.Select(c => c.Text));
+            Assert.Equal(20, all.Count);
+            Assert.Contains(all, m => m.InternalName == "KEY6" && m.VisibleName == "KEY2");
+        }
+
+        [Fact]
+        public void Playlist_NamedWithoutExtension_ReadsTheM3uFile()
+        {
+            string dir = TempFolder.Create();
+            File.WriteAllLines(Path.Combine(dir, "rock.m3u"), new[] { "//PlaylistFile iSMP3", "a.mp3", "b.mp3" });
+
+            var list = new Playlist(Path.Combine(dir, "rock"));
+
+            Assert.Equal("rock", list.Name);
+            Assert.Equal(new[] { "a.mp3", "b.mp3" }, list.AudioTracks.Select(t => t.FileName));
+        }
+
+        [Fact]
         public void AllCommands_ReadsTheShippedCatalog()
         {
             var all = Command.AllCommands().ToList();

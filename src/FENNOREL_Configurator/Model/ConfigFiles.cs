@@ -68,33 +68,38 @@ namespace iSMP3Configurator.Model
         }
    #endregion
         #region Actions
-        internal void CreatePlaylists()
+        internal bool CreatePlaylists()
         {
             string base_path = Path.Combine(Filepath, "Playlists");
+            bool saved = true;
 
             try
             {
                 if ( !Directory.Exists(base_path)) Directory.CreateDirectory(base_path);
                 foreach (var plist in Projectcfg.Playlists)
                 {
-                    plist.SavePlaylist(Path.Combine(base_path, plist.Name + ".m3u"));
+                    saved &= plist.SavePlaylist(Path.Combine(base_path, plist.Name + ".m3u"));
                 }
             }
             catch (IOException ex)
             {
                 Debug.WriteLine(ex.Data);
+                return false;
             }
             catch (XmlException ex)
             {
                 Debug.WriteLine(ex.Data);
+                return false;
             }
             catch (ArgumentException ex)
             {
                 Debug.WriteLine(ex.Data);
+                return false;
             }
+            return saved;
         }
 
-        private void CreateMakros()
+        private bool CreateMakros()
         {
             string base_path = Path.Combine(Filepath, "Makros");
 
@@ -103,25 +108,29 @@ namespace iSMP3Configurator.Model
                 if (!Directory.Exists(base_path)) Directory.CreateDirectory(base_path);
                 foreach (var macro in Projectcfg.Makros)
                 {
-                    macro.Save(base_path);
+                    macro.Save(Filepath);
                 }
             }
             catch (IOException ex)
             {
                 Debug.WriteLine(ex.Data);
+                return false;
             }
             catch (XmlException ex)
             {
                 Debug.WriteLine(ex.Data);
+                return false;
             }
             catch (ArgumentException ex)
             {
                 Debug.WriteLine(ex.Data);
+                return false;
             }
-
+            return true;
         }
 
-        public void Save(string filename)
+        /// <returns>false if the project file could not be written</returns>
+        public bool Save(string filename)
         {
             XmlDocument doc = new XmlDocument();
             doc.AppendChild(doc.CreateXmlDeclaration("1.0", "utf-8", "yes"));
@@ -139,19 +148,22 @@ namespace iSMP3Configurator.Model
             catch (Exception ex)
             {
                 System.Diagnostics.Debug.WriteLine(ex.Message);
+                return false;
             }
+            return true;
         }
 
         /// <summary>
         /// To export the actual configuration, playlists and makros to the disk
         /// </summary>
-        internal void Publish()
+        /// <returns>false if a playlist or makro could not be written</returns>
+        internal bool Publish()
         {
-            CreatePlaylists();
-            CreateMakros();
+            bool playlists = CreatePlaylists();
+            bool makros = CreateMakros();
             Projectcfg.Publish(Path.Combine(Filepath, ProjectName));
             Syscfg.Publish(Path.Combine(Filepath, SystemName));
-
+            return playlists && makros;
         }
 
         List<Playlist> GetPlaylists(string path)

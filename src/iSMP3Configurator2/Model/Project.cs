@@ -667,6 +667,16 @@ namespace iSMP3Configurator.Model
                 System.Diagnostics.Debug.WriteLine(e.Data);
                 return false;
             }
+            catch (FormatException e)
+            {
+                System.Diagnostics.Debug.WriteLine(e.Data);
+                return false;
+            }
+            catch (NullReferenceException e)
+            {
+                System.Diagnostics.Debug.WriteLine(e.Data);
+                return false;
+            }
 
             return true;
 
@@ -722,7 +732,11 @@ namespace iSMP3Configurator.Model
 
         }
 
-        public void OpenPlain(string filename)
+        /// <summary>
+        /// Opens a published Project.cfg
+        /// </summary>
+        /// <returns>false if the file could not be read</returns>
+        public bool OpenPlain(string filename)
         {
             this.DateTimeEvents.Clear();
             this.DayTimeEvents.Clear();
@@ -764,7 +778,7 @@ namespace iSMP3Configurator.Model
                                     this.LoopFlag = false;
                                 }
                                 break;
-                            case "SetAutoStart":
+                            case "SetAutostart":
                                 if (Boolean.TryParse(parts[1], out b))
                                 {
                                     this.AutoStart = b;
@@ -787,17 +801,19 @@ namespace iSMP3Configurator.Model
                             case "SetVolume":
                                 this.Volume = short.Parse(parts[1]);
                                 break;
-                            case "SetDateTime":
-                                if (parts.Length < 3) break;
+                            case "SetDateTimeEvent":
+                                if (parts.Length < 4) break;
 
-                                if (DateTime.TryParseExact(parts[2], "yyyyMMdd", null, System.Globalization.DateTimeStyles.None, out d))
+                                if (DateTime.TryParseExact(parts[2] + parts[3], "yyyyMMddHHmmss", null, System.Globalization.DateTimeStyles.None, out d))
                                     DateTimeEvents.Add(new DateTimeEvent(d, new Makro(parts[1])));
                                 break;
                             case "SetDayTimeEvent":
                                 if (parts.Length < 4) break;
 
-                                if (DateTime.TryParseExact(parts[2], "ddd", null, System.Globalization.DateTimeStyles.None, out d))
-                                    DayTimeEvents.Add(new DayTimeEvent(d.DayOfWeek, d, new Makro(parts[1])));
+                                if (DateTime.TryParseExact(parts[3], "HHmmss", null, System.Globalization.DateTimeStyles.None, out d))
+                                    foreach (DayOfWeek day in Enum.GetValues(typeof(DayOfWeek)))
+                                        if (day.ToString().Remove(3).ToUpper() == parts[2])
+                                            DayTimeEvents.Add(new DayTimeEvent(day, d, new Makro(parts[1])));
                                 break;
                             case "SetTimeEvent":
                                 if (parts.Length < 3) break;
@@ -806,6 +822,8 @@ namespace iSMP3Configurator.Model
                                     TimeEvents.Add(new TimeEvent(d, new Makro(parts[1])));
                                 break;
                             case "SetKeyFunction":
+                                if (parts.Length < 3) break;
+
                                 int id = short.Parse(parts[1]);
                                 Makro mm = new Makro(parts[2]);
                                 KeyFunctions.Add(new KeyFunctions(id, mm));
@@ -823,12 +841,24 @@ namespace iSMP3Configurator.Model
             catch (UnauthorizedAccessException e)
             {
                 Console.WriteLine(e.Message);
+                return false;
             }
             catch (PathTooLongException e)
             {
                 Console.WriteLine(e.Message);
+                return false;
             }
-
+            catch (IOException e)
+            {
+                Console.WriteLine(e.Message);
+                return false;
+            }
+            catch (FormatException e)
+            {
+                Console.WriteLine(e.Message);
+                return false;
+            }
+            return true;
 
         }
 

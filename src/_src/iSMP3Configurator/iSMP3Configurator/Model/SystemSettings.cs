@@ -56,7 +56,15 @@ namespace iSMP3Configurator.Model
                 Debug.WriteLine(e.Data);
                 return false;
             }
-            return LoadSettings(new_document);
+            try
+            {
+                return LoadSettings(new_document);
+            }
+            catch (FormatException e)
+            {
+                Debug.WriteLine(e.Data);
+                return false;
+            }
         }
 
         private Boolean LoadSettings(XmlDocument settingsXML)
@@ -199,7 +207,8 @@ namespace iSMP3Configurator.Model
         /// Expects a SysConf.plain file
         /// </summary>
         /// <param name="filename"></param>
-        public void OpenPlain(String filename)
+        /// <returns>false if the file could not be read</returns>
+        public Boolean OpenPlain(String filename)
         {
             try
             {
@@ -215,6 +224,14 @@ namespace iSMP3Configurator.Model
                     else if (Line.Contains("StopTelnet"))
                     {
                         TelnetInfo.AutoStart = false;
+                    }
+                    else if (Line.Contains("StartFTP"))
+                    {
+                        FTPInfo.AutoStart = true;
+                    }
+                    else if (Line.Contains("StopFTP"))
+                    {
+                        FTPInfo.AutoStart = false;
                     }
                     else
                     {
@@ -241,9 +258,9 @@ namespace iSMP3Configurator.Model
                                 if (temp.Length < 4)
                                     break;
 
-                                TelnetInfo.Port = (short)short.Parse(temp[1]);
+                                TelnetInfo.Port = int.Parse(temp[1]);
                                 TelnetInfo.Password = temp[2];
-                                TelnetInfo.Timeout = (short)short.Parse(temp[3]);
+                                TelnetInfo.Timeout = int.Parse(temp[3]);
                                 break;
 
                             case "SetFTPParams":
@@ -260,11 +277,24 @@ namespace iSMP3Configurator.Model
             catch (UnauthorizedAccessException UAEx)
             {
                 System.Console.WriteLine(UAEx.Message);
+                return false;
             }
             catch (PathTooLongException PathEx)
             {
                 System.Console.WriteLine(PathEx.Message);
+                return false;
             }
+            catch (IOException IOEx)
+            {
+                System.Console.WriteLine(IOEx.Message);
+                return false;
+            }
+            catch (FormatException FormatEx)
+            {
+                System.Console.WriteLine(FormatEx.Message);
+                return false;
+            }
+            return true;
         }
 
         /*
