@@ -75,7 +75,7 @@ namespace iSMP3Configurator.Converters
         {
             if (value is float)
             {
-                return (float)Math.Pow(10.0 ,((float)value / 20.0));
+                return (float)(Math.Pow(10.0 ,((float)value / 20.0)) * 100.0);
             }
             return 0f;
         }

@@ -58,6 +58,16 @@ namespace iSMP3Configurator.Tests
         }
 
         [Fact]
+        public void CopyProgress_ShowsThePercentDone()
+        {
+            var progress = new ProgressDialogViewModel { ProgressMax = 4 };
+
+            progress.IncrementProgressCounter(1);
+
+            Assert.Equal("Copy 25% complete", progress.ProgressMessage);
+        }
+
+        [Fact]
         public void FileSystemEntrys_ListsParentThenFoldersThenFiles()
         {
             string dir = TempFolder.Create();

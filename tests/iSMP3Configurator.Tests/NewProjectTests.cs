@@ -20,6 +20,7 @@ namespace iSMP3Configurator.Tests
             Messenger.Default.Register<NotificationMessage>(listener, nm => closed |= nm.Notification == Notifications.ConfirmShutdown);
 
             newProject.ProjectLocation = dir;
+            newProject.CreateDirectorys = true;
             newProject.CreateProject.Execute(null);
 
             Assert.True(Directory.Exists(Path.Combine(dir, "Audio")));
@@ -28,6 +29,27 @@ namespace iSMP3Configurator.Tests
             Assert.True(main.Config.ProjectExist);
             Assert.Equal(20, main.AllMakros.Count);
             Assert.Equal(dir, main.CurrentPath);
+            Assert.True(closed);
+            main.Cleanup();
+            newProject.Cleanup();
+            Messenger.Default.Unregister(listener);
+        }
+
+        [Fact]
+        public void CreateProject_FoldersUnchecked_MakesProjectOnly()
+        {
+            string dir = TempFolder.Create();
+            var main = new MainViewModel();
+            var newProject = new NewProjectViewModel();
+            bool closed = false;
+            var listener = new object();
+            Messenger.Default.Register<NotificationMessage>(listener, nm => closed |= nm.Notification == Notifications.ConfirmShutdown);
+
+            newProject.ProjectLocation = dir;
+            newProject.CreateProject.Execute(null);
+
+            Assert.Empty(Directory.GetDirectories(dir));
+            Assert.True(main.Config.ProjectExist);
             Assert.True(closed);
             main.Cleanup();
             newProject.Cleanup();

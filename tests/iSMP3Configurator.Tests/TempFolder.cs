@@ -26,6 +26,7 @@ namespace iSMP3Configurator.Tests
             var main = new MainViewModel();
             var newProject = new NewProjectViewModel();
             newProject.ProjectLocation = dir;
+            newProject.CreateDirectorys = true;
             newProject.CreateProject.Execute(null);
             return main;
         }

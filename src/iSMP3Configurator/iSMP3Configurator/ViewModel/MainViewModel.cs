@@ -243,12 +243,12 @@ namespace iSMP3Configurator.ViewModel
                     pathSum = Path.Combine(subject.Path, "Makros");
                     if (!Directory.Exists(pathSum))
                       Directory.CreateDirectory(pathSum);
-
-                    pi.Execute(subject);
                   }
                   catch (IOException ioe)
                   {
                     Debug.WriteLine(ioe.Data);
+                    ShowError("The project folders could not be created in " + subject.Path, "New Project");
+                    return;
                   }
                 }
 
@@ -258,6 +258,7 @@ namespace iSMP3Configurator.ViewModel
 
                 RaisePropertyChanged(ConfigPropertyName);
                 SendPathUpdate();
+                pi.Execute(subject);
               }
             }
           });
@@ -322,7 +323,8 @@ namespace iSMP3Configurator.ViewModel
 
           if (!string.IsNullOrEmpty(filename))
           {
-            Config.Save(filename);
+            if (!Config.Save(filename))
+              ShowError("The project could not be saved to " + filename, "Save");
           }
         }
       });
@@ -342,6 +344,7 @@ namespace iSMP3Configurator.ViewModel
         // Process save file dialog box results
         if (result == true)
         {
+          bool folders = true;
           try
           {
             pathPart = Directory.GetParent(saveFileDialog.FileName).FullName;
@@ -361,6 +364,7 @@ namespace iSMP3Configurator.ViewModel
           catch (IOException ioe)
           {
             Debug.WriteLine(ioe.Data);
+            folders = false;
           }
 
           // Save document
@@ -368,8 +372,9 @@ namespace iSMP3Configurator.ViewModel
 
           if (!string.IsNullOrEmpty(filename))
           {
-            Config.Save(filename);
-            Config.Publish();
+            bool saved = Config.Save(filename);
+            if (!Config.Publish() || !saved || !folders)
+              ShowError("The project could not be published completely.", "Publish");
           }
         }
       });
@@ -504,6 +509,12 @@ namespace iSMP3Configurator.ViewModel
         if (this.SelectedMakro != null)
           this.SelectedMakro.Commands.Remove(c);
       });
+    }
+
+    // a method of its own, so that the message handlers do not load WPF until an error is shown
+    private static void ShowError(string text, string caption)
+    {
+      MessageBox.Show(text, caption, MessageBoxButton.OK, MessageBoxImage.Error);
     }
 
     private void UpdateMakros()

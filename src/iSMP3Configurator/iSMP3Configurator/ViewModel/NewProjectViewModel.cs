@@ -139,6 +139,7 @@ namespace iSMP3Configurator.ViewModel
           this.SelectedDrive = d;
           this.ProjectLocation = folderBrowserDialog1.SelectedPath;
         }
+        folderBrowserDialog1.Dispose();
       });
 
 
@@ -148,7 +149,7 @@ namespace iSMP3Configurator.ViewModel
         // sende nachricht
         if (!string.IsNullOrEmpty(this.ProjectLocation))
         {
-          SendCreateDirs(this.ProjectLocation, true);
+          SendCreateDirs(this.ProjectLocation, this.CreateDirectorys);
         }
       });
 

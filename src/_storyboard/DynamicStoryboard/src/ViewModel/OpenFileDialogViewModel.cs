@@ -15,7 +15,7 @@ namespace iSMP3Configurator.ViewModel
         /// <summary>
         /// Sets and gets the OpenCommand property.
         /// </summary>
-       public static RelayCommand OpenCommand { get; set; }
+       public RelayCommand OpenCommand { get; set; }
 
         public string SelectedPath
         {
@@ -40,8 +40,8 @@ namespace iSMP3Configurator.ViewModel
         public OpenFileDialogViewModel()
         {
             RegisterCommands();
-            defaultExtensions = "iSMP3 Project(*.xml)";
-            filter = "iSMP3 Project (*.xml)";
+            defaultExtensions = ".xml";
+            filter = "iSMP3 Project (*.xml)|*.xml";
         }
 
         public OpenFileDialogViewModel(string defaultPath)
@@ -71,10 +71,9 @@ namespace iSMP3Configurator.ViewModel
         /// </summary>
         private void ExecuteOpenFileDialog()
         {
-            var dialog = new Microsoft.Win32.OpenFileDialog() { InitialDirectory = _defaultPath };
-            dialog.ShowDialog();
-            dialog.DefaultExt = defaultExtensions;
-            SelectedPath = dialog.FileName;
+            var dialog = new Microsoft.Win32.OpenFileDialog() { InitialDirectory = _defaultPath, DefaultExt = defaultExtensions, Filter = filter };
+            if (dialog.ShowDialog() == true)
+                SelectedPath = dialog.FileName;
         }
 
        

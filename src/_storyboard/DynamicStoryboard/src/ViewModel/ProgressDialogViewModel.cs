@@ -30,7 +30,7 @@ namespace iSMP3Configurator.ViewModel
 
 
         MainViewModel Parent;
-        string ProgressMessageTemplate;
+        string ProgressMessageTemplate = "Copy {0}% complete";
         string CancellationMessage;
 
         private int progressMax = 0;
