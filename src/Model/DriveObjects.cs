@@ -82,12 +82,12 @@ namespace iSMP3Configurator.DriveObjects
     /// </summary>
     public class Drives : IEnumerable<Drive>
     {
-        private uint minFreeSize = 134217728;   //MiniFreeSize Mb in bytes (default is 128MB)
+        private long minFreeSize = 134217728;   //MiniFreeSize Mb in bytes (default is 128MB)
 
 
         public Drives(uint minFreeSizeMB)
         {
-            this.minFreeSize = minFreeSizeMB * 1024 * 1024;
+            this.minFreeSize = (long)minFreeSizeMB * 1024 * 1024;
         }
 
 

@@ -160,13 +160,13 @@ namespace iSMP3Configurator.ViewModel
 
             set
             {
-                if (selectedPlaylist == value || value == null)
+                if (selectedPlaylist == value)
                 {
                     return;
                 }
 
                 selectedPlaylist = value;
-                SelectedPlaylistTracks = selectedPlaylist.AudioTracks;
+                SelectedPlaylistTracks = selectedPlaylist != null ? selectedPlaylist.AudioTracks : null;
                 RaisePropertyChanged(SelectedPlaylistPropertyName);
             }
         }
@@ -339,6 +339,8 @@ namespace iSMP3Configurator.ViewModel
                 if (p != null && SelectedPlaylist != null)
                 {
                     Playlists.Remove(p);
+                    if (p == SelectedPlaylist)
+                        SelectedPlaylist = null;
                     SendPlaylistUpdate();
                 }
 
@@ -381,7 +383,8 @@ namespace iSMP3Configurator.ViewModel
                 {
                     case System.Windows.MessageBoxResult.Yes:
                        FileManagerRight.DeleteFile(fse);
-                       FilesRight.Remove(fse);
+                       if (!System.IO.File.Exists(fse.FullName))
+                           FilesRight.Remove(fse);
                        RaisePropertyChanged(FilesRightPropertyName);
                         break;
                     case System.Windows.MessageBoxResult.No:
@@ -456,12 +459,14 @@ namespace iSMP3Configurator.ViewModel
             FileManagerLeft.OnCopyStarted += FileManagerLeft_OnCopyStarted;
             FileManagerLeft.OnProgressChanged += FileManagerLeft_OnProgressChanged;
             FileManagerLeft.OnCopyComplete += FileManagerLeft_OnComplete;
+            FileManagerLeft.OnCopyFailed += FileManagerLeft_OnComplete; // a failed copy refreshes the list too
 
             FileManagerRight = new FileManager();
             FileManagerRight.OnCopyStarted += FileManagerRight_OnCopyStarted;
             FileManagerRight.OnProgressChanged += FileManagerRight_OnProgressChanged;
             FileManagerRight.OnCopyComplete += FileManagerRight_OnComplete;
             FileManagerRight.OnCopyFailed += FileManagerRight_OnCopyFailed;
+            FileManagerRight.OnCopyFailed += FileManagerRight_OnComplete;
             FileManagerRight.OnDeleteComplete += FileManagerRight_OnDeleteComplete;
             FileManagerRight.OnDeleteFailed += FileManagerRight_OnDeleteFailed;
             FileManagerRight.OnRenameFailed += FileManagerRight_OnRenameFailed;

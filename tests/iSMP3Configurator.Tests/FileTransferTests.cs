@@ -44,17 +44,50 @@ namespace iSMP3Configurator.Tests
         }
 
         [Fact]
-        public void CopyFiles_MissingSource_ReportsFailure()
+        public void CopyFiles_FailedFiles_AreReportedAndNotCompleted()
         {
-            var manager = new FileManager { RootDir = TempFolder.Create() };
-            string message = null;
-            var failed = new ManualResetEventSlim();
-            manager.OnCopyFailed += (s, e) => { message = e.ErrorMessage; failed.Set(); };
+            string source = TempFolder.Create();
+            string dest = TempFolder.Create();
+            File.WriteAllText(Path.Combine(source, "a.mp3"), "a");
+            File.WriteAllText(Path.Combine(source, "b.mp3"), "b");
+            Directory.CreateDirectory(Path.Combine(dest, "a.mp3"));
+            var manager = new FileManager { RootDir = dest };
+            var failed = new List<string>();
+            var completed = new List<string>();
+            var done = new ManualResetEventSlim();
+            manager.OnCopyFailed += (s, e) => failed.Add(e.State.Name + ": " + e.ErrorMessage);
+            manager.OnCopyComplete += (s, e) => { completed.Add(e.State.Name); done.Set(); };
 
-            manager.CopyFiles(new List<FileSystemEntry> { Entry(Path.Combine(TempFolder.Create(), "gone.mp3")) });
+            manager.CopyFiles(new List<FileSystemEntry>
+                { Entry(Path.Combine(source, "gone.mp3")), Entry(Path.Combine(source, "a.mp3")), Entry(Path.Combine(source, "b.mp3")) });
 
-            Assert.True(failed.Wait(10000));
-            Assert.Contains("gone.mp3", message);
+            Assert.True(done.Wait(10000));
+            Assert.Equal(new[] { "b.mp3" }, completed);
+            Assert.Equal(2, failed.Count);
+            Assert.Contains("gone.mp3", failed[0]);
+            Assert.StartsWith("a.mp3", failed[1]);
+        }
+
+        [Fact]
+        public void RenameFile_RenamesAFolderAndKeepsARootFileInTheRoot()
+        {
+            string dir = TempFolder.Create();
+            Directory.CreateDirectory(Path.Combine(dir, "old"));
+            string cwd = Directory.GetCurrentDirectory();
+            var folder = new FileSystemEntry { Name = "old", FullName = "old", Typ = FileSystemEntry.FileSystemEntryType.Dir };
+            try
+            {
+                // the entry's paths are Windows paths: a bare name stays relative to the current folder here
+                Directory.SetCurrentDirectory(dir);
+                folder.RenameFile("new");
+            }
+            finally
+            {
+                Directory.SetCurrentDirectory(cwd);
+            }
+
+            Assert.True(Directory.Exists(Path.Combine(dir, "new")));
+            Assert.Equal("C:\\", folder.GetParentDir("C:\\song.mp3"));
         }
 
         [Fact]
@@ -79,6 +112,7 @@ namespace iSMP3Configurator.Tests
             Assert.Equal(new[] { "..", "sub", "song.mp3" }, entries.Select(e => e.Name));
             Assert.Equal(FileSystemEntry.FileSystemEntryType.Dir, entries[1].Typ);
             Assert.Equal(42, entries[2].Length);
+            Assert.Empty(new FileManager().FileSystemEntrys);
         }
 
         [Fact]

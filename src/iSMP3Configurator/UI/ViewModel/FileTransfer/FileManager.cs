@@ -53,7 +53,7 @@ namespace iSMP3Configurator.Model.FileTransfer
     {
       get
       {
-        if ( string.IsNullOrEmpty( rootDir ) && fileSystemEntrys.Count > 0 )
+        if ( string.IsNullOrEmpty( rootDir ) )
           return fileSystemEntrys;
 
         fileSystemEntrys = GetFiles( RootDir );
@@ -114,6 +114,7 @@ namespace iSMP3Configurator.Model.FileTransfer
 
       for ( int i = 0; i < Source.Count; i++ )
       {
+        bool copyFailed = false;
         FileSystemEntry currentFile = new FileSystemEntry();
         currentFile.FullName = Path.Combine( DestPath, Source[i].Name );
         currentFile.Progress = 0;
@@ -156,6 +157,7 @@ namespace iSMP3Configurator.Model.FileTransfer
 
                 if ( cancelFlag == true )
                 {
+                  copyFailed = true;
                   currentFile.BytesRead = 0;
                   currentFile.TotalBytes = 0;
                   currentFile.Progress = 0;
@@ -173,8 +175,9 @@ namespace iSMP3Configurator.Model.FileTransfer
           FileInfo fdest = new FileInfo( currentFile.FullName );
           fdest.LastWriteTime = fsource.LastWriteTime;
         }
-        catch ( IOException ex )
+        catch ( Exception ex ) when ( ex is IOException || ex is UnauthorizedAccessException )
         {
+          copyFailed = true;
           if ( OnCopyFailed != null )
           {
             currentFile.BytesRead = 0;
@@ -187,7 +190,7 @@ namespace iSMP3Configurator.Model.FileTransfer
             }
           }
         }
-        if ( OnCopyComplete != null )
+        if ( OnCopyComplete != null && !copyFailed )
         {
           currentFile.BytesRead = 0;
           currentFile.TotalBytes = 0;
@@ -310,6 +313,8 @@ namespace iSMP3Configurator.Model.FileTransfer
       catch ( Exception ex )
       {
         Debug.WriteLine( ex.Message );
+        if ( Directory.GetParent( FilePath ) == null )
+          return allfse;
         DirectoryInfo dirv = new DirectoryInfo( Directory.GetParent( FilePath ).FullName );
         FileSystemEntry fsedot = new FileSystemEntry();
         fsedot.Name = "..";

@@ -214,6 +214,11 @@ namespace iSMP3Configurator.Model.FileTransfer
       {
         int indexOfBslash = path.LastIndexOf( "\\" );
 
+        // a root keeps its backslash: "C:" alone is drive-relative
+        if ( indexOfBslash == 2 && path[1] == ':' )
+        {
+          return path.Substring( 0, 3 );
+        }
         if ( indexOfBslash > 1 )
         {
           return path.Substring( 0, indexOfBslash );
@@ -229,7 +234,10 @@ namespace iSMP3Configurator.Model.FileTransfer
       {
         string dir = GetParentDir( FullName );
         string fullpath = Path.Combine( dir, newName );
-        File.Move( FullName, fullpath );
+        if ( Typ == FileSystemEntryType.Dir )
+          Directory.Move( FullName, fullpath );
+        else
+          File.Move( FullName, fullpath );
         if ( OnRenameComplete != null )
           OnRenameComplete( fullpath, new EventArgs() );
         FullName = fullpath;
