@@ -72,6 +72,31 @@ namespace iSMP3Configurator.Tests
         }
 
         [Fact]
+        public void NamedPlayer_ReportsItsDisconnectToTheManager()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var manager = new ClientManager();
+            object disconnected = null;
+            manager.OnDisconnect += (sender, e) => disconnected = sender;
+            try
+            {
+                manager.AddClient("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port, "Hall");
+                var player = (TCPMP3Player)manager.Clients[0];
+                using (TcpClient peer = listener.AcceptTcpClient())
+                {
+                    WaitFor(() => player.IsConnected);
+                }
+                WaitFor(() => disconnected == player);
+            }
+            finally
+            {
+                manager.RemoveClient((TCPMP3Player)manager.Clients[0]);
+                listener.Stop();
+            }
+        }
+
+        [Fact]
         public void AddPlayer_WithoutAddress_AddsNoClient()
         {
             var tcp = new TCPCommandsViewModel();

@@ -47,6 +47,8 @@ namespace iSMP3Configurator.Model
             mp3Client.Name = name;
             mp3Client.OnDataReceived += client_DataRead;
             mp3Client.OnDataWritten += client_DataWritten;
+            mp3Client.OnConnect += client_Connected;
+            mp3Client.OnDisconnect += client_Disconnect;
            
             Clients.Add(mp3Client);
         }
@@ -67,6 +69,8 @@ namespace iSMP3Configurator.Model
             mp3Client.Name = name;
             mp3Client.OnDataReceived += client_DataRead;
             mp3Client.OnDataWritten += client_DataWritten;
+            mp3Client.OnConnect += client_Connected;
+            mp3Client.OnDisconnect += client_Disconnect;
             Clients.Add(mp3Client);
         }
 
@@ -82,6 +86,7 @@ namespace iSMP3Configurator.Model
         public  void RemoveClient(TCPMP3Player client)
         {
             client.Disconnect(false);
+            client.Dispose();
             Clients.Remove(client);
         }
         void client_DataRead(object sender, DataReadEventArgs e)

@@ -14,6 +14,10 @@ namespace iSMP3Configurator.Model
 
         event EventHandler<DataWrittenEventArgs> OnDataWritten;
 
+        event EventHandler OnConnect;
+
+        event EventHandler OnDisconnect;
+
         void WriteData(string msg);
 
         void Connect();

@@ -147,6 +147,8 @@ namespace iSMP3Configurator.Model
             if (MP3Client == null) return;
             IsConnected = false;
             MP3Client.CloseConnection(reuseSocket);
+            if (reuseSocket)
+                return; // the socket is connected again: its handlers stay
             MP3Client.Connected -= MP3Client_Connected;
             MP3Client.Disconnected -= MP3Client_Disconnected;
             MP3Client.OnDataWritten -= MP3Client_DataWritten;
@@ -168,6 +170,8 @@ namespace iSMP3Configurator.Model
             IsConnected = false;
             AllowReconnect = true;
             Debug.WriteLine("ClientWrite Exception" + e.Exception.Data);
+            if (OnClientWriteException != null)
+                OnClientWriteException(this, e);
         }
 
         private void MP3Client_ClientReadException(object sender, ExceptionEventArgs e)

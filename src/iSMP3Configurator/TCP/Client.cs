@@ -101,6 +101,8 @@ namespace iSMP3Configurator.TCP
             catch (Exception ex)
             {
                 Debug.WriteLine("***********" + ex.Data + "***********");
+                if (ClientConnectException != null)
+                    ClientConnectException(this, new ExceptionEventArgs(ex));
             }
         }
 
@@ -284,6 +286,8 @@ namespace iSMP3Configurator.TCP
                     CloseConnection(false);
                     if (NetStream != null)
                         NetStream.Dispose();
+                    if (dnsGetHostAddressesResetEvent != null)
+                        dnsGetHostAddressesResetEvent.Dispose();
                 }
                 NetStream = null;
                 _disposed = true;

@@ -398,7 +398,8 @@ namespace iSMP3Configurator.ViewModel
 
             RemoveClient = new RelayCommand<IPlayer>(pl =>
             {
-                SelectedPlayerConnected = false;
+                if (pl == SelectedMP3Player)
+                    SelectedPlayerConnected = false;
                 Manager.RemoveClient((TCPMP3Player)pl);
             });
 
