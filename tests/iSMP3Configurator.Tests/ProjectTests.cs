@@ -1,4 +1,5 @@
 using System;
+using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using iSMP3Configurator.Helper;
@@ -163,7 +164,7 @@ namespace iSMP3Configurator.Tests
             string dir;
             MainViewModel main = TempFolder.NewProject(out dir);
             main.Config.Publish();
-            var saved = new Makro("KEY6", new System.Collections.ObjectModel.ObservableCollection<UniqueListItemObject>
+            var saved = new Makro("KEY6", new ObservableCollection<UniqueListItemObject>
                 { new UniqueListItemObject("SetVolume/40"), new UniqueListItemObject("connect/\"http://no-such-host.invalid/live.mp3\"") });
             saved.Save(dir);
 

@@ -148,7 +148,7 @@ namespace iSMP3Configurator.Model
             IsConnected = false;
             MP3Client.CloseConnection(reuseSocket);
             if (reuseSocket)
-                return; // the socket is connected again: its handlers stay
+                return; // Reconnect connects this client again: its handlers stay
             MP3Client.Connected -= MP3Client_Connected;
             MP3Client.Disconnected -= MP3Client_Disconnected;
             MP3Client.OnDataWritten -= MP3Client_DataWritten;
