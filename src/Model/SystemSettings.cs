@@ -204,7 +204,7 @@ namespace iSMP3Configurator.Model
         }
 
         /// <summary>
-        /// Expects a SysConf.plain file
+        /// Expects a System.cfg file
         /// </summary>
         /// <param name="filename"></param>
         /// <returns>false if the file could not be read</returns>
@@ -298,7 +298,7 @@ namespace iSMP3Configurator.Model
         }
 
         /*
-         * Saves the SystemSettings as a SysConf.plain file in the specified location
+         * Saves the SystemSettings as a System.cfg file in the specified location
          */
         public void Publish(String filename)
         {
