@@ -27,7 +27,6 @@ namespace iSMP3Configurator.Model
         public static IEnumerable<Command> AllCommands()
         {
             XmlDocument xmlDoc = new XmlDocument();
-            Command cmd;
 
             try
             {
@@ -75,8 +74,7 @@ namespace iSMP3Configurator.Model
                         if (!String.IsNullOrEmpty(p.InnerText)) Param.Add(new CmdParameter((iSVarTyp)Enum.Parse(typeof(iSVarTyp), p.InnerText, true), def, hlpParm, min, max, def));
                     }
                 }
-                cmd = new Command(name, Hlp, Param);
-                yield return cmd;
+                yield return new Command(name, Hlp, Param);
             }
         }
         #endregion

@@ -138,7 +138,7 @@ namespace iSMP3Configurator.Model
             doc.AppendChild(doc.CreateElement("iSMP3"));
             XmlElement XMLSys = doc.DocumentElement.GetXmlBranch("SystemSettings", true);
             XmlElement XMLProj = doc.DocumentElement.GetXmlBranch("Project", true);
-            XmlElement XMLMakros = doc.DocumentElement.GetXmlBranch("Makros", true);
+            doc.DocumentElement.GetXmlBranch("Makros", true);
             Syscfg.Save(XMLSys);
             Projectcfg.Save(XMLProj);
             try

@@ -41,7 +41,7 @@ namespace iSMP3Configurator.DriveObjects
             {
                // Convert from bytes to gigabytes in order to make more "usable"
 
-                this.m_TotalSpace = Convert.ToDouble(value) / this.driveSpaceCoFactor;
+                this.m_TotalSpace = value / this.driveSpaceCoFactor;
             }
         }
 
@@ -54,7 +54,7 @@ namespace iSMP3Configurator.DriveObjects
             set
             {
                 // Convert from bytes to gigabytes in order to make more "usable"
-                this.m_FreeSpace = Convert.ToDouble(value) / this.driveSpaceCoFactor;
+                this.m_FreeSpace = value / this.driveSpaceCoFactor;
 
             }
         }

@@ -32,15 +32,15 @@ namespace iSMP3Configurator.Model
         }
         public static void Sort<T>(this ObservableCollection<T> collection, Comparison<T> comparison)
         {
-            var comp = new Comparer<T>(comparison);;
-            var sortableList = new List<T>(collection.OrderBy(x=> x, comp).ToList());
+            var comp = new Comparer<T>(comparison);
+            var sortableList = collection.OrderBy(x=> x, comp).ToList();
             for (int j = 0; j < sortableList.Count(); j++)
                 collection.Move(collection.IndexOf(sortableList[j]), j);
         }
         public static void DescendingSort<T>(this ObservableCollection<T> collection, Comparison<T> comparison)
         {
-            var comp = new ReverseComparer<T>(comparison);;
-            var sortableList = new List<T>(collection.OrderBy(x=> x, comp).ToList());
+            var comp = new ReverseComparer<T>(comparison);
+            var sortableList = collection.OrderBy(x=> x, comp).ToList();
             for (int j = 0; j < sortableList.Count(); j++)
                 collection.Move(collection.IndexOf(sortableList[j]), j);
         }

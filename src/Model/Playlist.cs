@@ -87,7 +87,7 @@ namespace iSMP3Configurator.Model
                         string path = af.Parent;
                         string filepath = af.FullName;
                         string relativepath = filepath.Substring(path.LastIndexOf('\\') + 1);
-                        sw.WriteLine(Path.Combine(relativepath));
+                        sw.WriteLine(relativepath);
                     }
                 }
             }

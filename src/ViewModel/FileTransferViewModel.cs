@@ -511,7 +511,7 @@ namespace iSMP3Configurator.ViewModel
         
         private void FileManagerLeft_OnCopyStarted(object sender, FileHandlerEventArgs fileInformation)
         {
-            FileSystemEntry fse = fileInformation.State as FileSystemEntry;
+            FileSystemEntry fse = fileInformation.State;
             if (fse != null)
             {
                 fse.Progress = 1.1;
@@ -520,7 +520,7 @@ namespace iSMP3Configurator.ViewModel
         }
         private void FileManagerRight_OnCopyStarted(object sender, FileHandlerEventArgs fileInformation)
         {
-            FileSystemEntry fse = fileInformation.State as FileSystemEntry;
+            FileSystemEntry fse = fileInformation.State;
             if (fse != null)
             {
                 

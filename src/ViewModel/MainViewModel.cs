@@ -40,7 +40,6 @@ namespace iSMP3Configurator.ViewModel
       set
       {
         if (this.config == value) { return; }
-        ConfigFiles oldValue = this.config;
         this.config = value;
       }
     }
@@ -219,7 +218,7 @@ namespace iSMP3Configurator.ViewModel
           this,
           (pi) =>
           {
-            ProjectInfo subject = (pi as NotificationMessageAction<ProjectInfo>).Sender as ProjectInfo;
+            ProjectInfo subject = pi.Sender as ProjectInfo;
 
             if (pi.Notification == Notifications.CreateProjectDirs)
             {
@@ -272,13 +271,11 @@ namespace iSMP3Configurator.ViewModel
           {
             if (pl != null)
             {
-              var x = pl as ObservableCollection<Playlist>;
-              if (x != null)
-                if (Config.Projectcfg != null && Config.Projectcfg.Playlists != null)
-                {
-                  Config.Projectcfg.Playlists = x;
-                  RaisePropertyChanged(ConfigPropertyName);
-                }
+              if (Config.Projectcfg != null && Config.Projectcfg.Playlists != null)
+              {
+                Config.Projectcfg.Playlists = pl;
+                RaisePropertyChanged(ConfigPropertyName);
+              }
             }
           });
 

@@ -280,7 +280,6 @@ namespace iSMP3Configurator.ViewModel
             else
             {
                 // Code runs "for real"
-                AllMp3PlayerCommands = new ObservableCollection<Command>();
                 AllMp3PlayerCommands = Command.AllCommands().ToObservableCollection<Command>();
                 RegisterMessages();
             }
