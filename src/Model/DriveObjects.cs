@@ -101,14 +101,14 @@ namespace iSMP3Configurator.DriveObjects
                 {
                     if (d.AvailableFreeSpace > this.minFreeSize) // Get Only Drives with more than enough FreeSpace; the check must follow IsReady, or else the code may cause an access error for NOT-READY drives
                     {
-                        Drive driveletter = new Drive();
-                        driveletter.VolumeName = d.Name;
-                        driveletter.VolumeLabel = d.VolumeLabel;
-                        driveletter.DriveLetter = d.RootDirectory.Name;
-                        driveletter.TotalSpace = d.TotalSize;
-                        driveletter.FreeSpace = d.TotalFreeSpace;
+                        Drive drive = new Drive();
+                        drive.VolumeName = d.Name;
+                        drive.VolumeLabel = d.VolumeLabel;
+                        drive.DriveLetter = d.RootDirectory.Name;
+                        drive.TotalSpace = d.TotalSize;
+                        drive.FreeSpace = d.TotalFreeSpace;
 
-                        yield return driveletter;               // return it as a constructed iterator sequence
+                        yield return drive;               // return it as a constructed iterator sequence
                     }
                 }
             }

@@ -43,19 +43,19 @@ namespace iSMP3Configurator.Model
                 if (!m1.Success) return "radio";
                 string matchedurl = m1.Value;
                 u = new Uri(matchedurl);
-                string s = u.AbsolutePath;
-                string r = u.Host;
+                string path = u.AbsolutePath;
+                string host = u.Host;
                 IPAddress addr;
                 string iphostaddress;
-                if (IPAddress.TryParse(r, out addr))
+                if (IPAddress.TryParse(host, out addr))
                 {
-                    iphostaddress = r;
+                    iphostaddress = host;
                 }
                 else
                 {
                     try
                     {
-                        var myhost = Dns.GetHostEntry(r);
+                        var myhost = Dns.GetHostEntry(host);
                         iphostaddress = myhost.AddressList[0].ToString();
                     }
                     catch (System.Net.Sockets.SocketException)
@@ -64,7 +64,7 @@ namespace iSMP3Configurator.Model
                         iphostaddress = string.Empty;
                     }
                 }
-                s1 = "radio IP=" + iphostaddress + " URL=" + s + " HOST=" + r;
+                s1 = "radio IP=" + iphostaddress + " URL=" + path + " HOST=" + host;
             }
             catch (Exception )
             {

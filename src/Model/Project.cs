@@ -458,7 +458,7 @@ namespace iSMP3Configurator.Model
                 itema.Value = k.KeyID.ToString();
 
                 item2.Attributes.Append(itema = item2.OwnerDocument.CreateAttribute("KeyName"));
-                itema.Value = k.VisibleName.ToString();
+                itema.Value = k.VisibleName;
 
                 item2.InnerText = k.MakroCmd.InternalName;
             }
@@ -575,8 +575,8 @@ namespace iSMP3Configurator.Model
                 {
                     foreach (XmlElement item1 in el["DateTimeEvent"]) // items contain Key elements
                     {
-                        DateTimeEvent daytimeevent = new DateTimeEvent(XmlConvert.ToDateTime(item1.Attributes["Date"].Value, XmlDateTimeSerializationMode.Local), Makros.FirstOrDefault(m => m.InternalName == item1.Attributes["Function"].Value));
-                        DateTimeEvents.Add(daytimeevent);
+                        DateTimeEvent datetimeevent = new DateTimeEvent(XmlConvert.ToDateTime(item1.Attributes["Date"].Value, XmlDateTimeSerializationMode.Local), Makros.FirstOrDefault(m => m.InternalName == item1.Attributes["Function"].Value));
+                        DateTimeEvents.Add(datetimeevent);
                     }
                 }
                 if (el["DayTimeEvent"] != null)
@@ -592,8 +592,8 @@ namespace iSMP3Configurator.Model
                 {
                     foreach (XmlElement item1 in el["TimeEvent"]) // items contain Key elements
                     {
-                        TimeEvent daytimeevent = new TimeEvent(XmlConvert.ToDateTime(item1.Attributes["Time"].Value, XmlDateTimeSerializationMode.Local), Makros.FirstOrDefault(m => m.InternalName == item1.Attributes["Function"].Value));
-                        TimeEvents.Add(daytimeevent);
+                        TimeEvent timeevent = new TimeEvent(XmlConvert.ToDateTime(item1.Attributes["Time"].Value, XmlDateTimeSerializationMode.Local), Makros.FirstOrDefault(m => m.InternalName == item1.Attributes["Function"].Value));
+                        TimeEvents.Add(timeevent);
                     }
                 }
 
@@ -604,7 +604,7 @@ namespace iSMP3Configurator.Model
                 foreach (XmlElement item1 in el) // items contain Key elements
                 {
                     int kid = XmlConvert.ToInt16(item1.Attributes["KeyID"].Value);
-                    string kname = item1.Attributes["KeyName"].Value.ToString();
+                    string kname = item1.Attributes["KeyName"].Value;
                     string makroname = item1.InnerText;
                     Makro kmacro = Makros.FirstOrDefault(m => m.InternalName == makroname);
 

@@ -157,7 +157,7 @@ namespace iSMP3Configurator.TCP
 
         private void ClientConnectCallback(IAsyncResult asyncResult)
         {
-            // End the BeginConnect, thisLine (as with all End* methods)
+            // End the BeginConnect, this line (as with all End* methods)
             // will throw exceptions if any occurred during connection
             // Therefore this method  must run inside a try/catch!
             try

@@ -400,10 +400,10 @@ namespace iSMP3Configurator.ViewModel
             {
                 if (!string.IsNullOrEmpty(m))
                 {
-                    string r = System.IO.Path.Combine(m, "Audio");
+                    string audioPath = System.IO.Path.Combine(m, "Audio");
 
-                    FileManagerRight.RootDir = r;
-                    RootPath = r;
+                    FileManagerRight.RootDir = audioPath;
+                    RootPath = audioPath;
 
                 }
                 FilesRight = FileManagerRight.FileSystemEntrys;

@@ -125,14 +125,14 @@ namespace iSMP3Configurator.ViewModel
 
         if (result == System.Windows.Forms.DialogResult.OK)
         {
-          System.IO.DriveInfo t = new System.IO.DriveInfo(Path.GetPathRoot(folderBrowserDialog1.SelectedPath));
+          System.IO.DriveInfo driveInfo = new System.IO.DriveInfo(Path.GetPathRoot(folderBrowserDialog1.SelectedPath));
           Drive d = new Drive()
           {
             VolumeName = folderBrowserDialog1.SelectedPath,
-            VolumeLabel = t.VolumeLabel,
+            VolumeLabel = driveInfo.VolumeLabel,
             DriveLetter = Path.GetPathRoot(folderBrowserDialog1.SelectedPath),
-            TotalSpace = t.TotalSize,
-            FreeSpace = t.TotalFreeSpace
+            TotalSpace = driveInfo.TotalSize,
+            FreeSpace = driveInfo.TotalFreeSpace
           };
 
           Volumes.Add(d);
